@@ -131,12 +131,12 @@ public class Enemy : MonoBehaviour {
         int iters = 20;
         int x = Mathf.RoundToInt(refX + UnityEngine.Random.Range(-radius, radius));
         int y = Mathf.RoundToInt(refY + UnityEngine.Random.Range(-radius, radius));
-        while(Utils.IsInRange(x, 0, width) && Utils.IsInRange(y, 0, height) && level[y, x].type == Type.Wall && iters > 0) {
+        while(Utils.IsInRange(x, 0, width) && Utils.IsInRange(y, 0, height) && level[y, x].type == Type.Obstacle && iters > 0) {
             x = Mathf.RoundToInt(refX + UnityEngine.Random.Range(-radius, radius));
             y = Mathf.RoundToInt(refY + UnityEngine.Random.Range(-radius, radius));
             iters--;
         }
-        if(!Utils.IsInRange(x, 0, width) || !Utils.IsInRange(y, 0, height) || level[y, x].type != Type.Wall) {
+        if(!Utils.IsInRange(x, 0, width) || !Utils.IsInRange(y, 0, height) || level[y, x].type != Type.Obstacle) {
             x_ = x;
             y_ = y;
         }
@@ -258,16 +258,16 @@ public class Enemy : MonoBehaviour {
 
         // Cells outside the grid are always neighbours; inside it, wall cells are left out. Only
         // the four straight directions are used.
-        if(!Utils.IsInRange(node.x, 1, width) || (!Utils.IsInRange(node.y, 0, height) || level[node.y, node.x - 1].type != Type.Wall)) { // Left node.
+        if(!Utils.IsInRange(node.x, 1, width) || (!Utils.IsInRange(node.y, 0, height) || level[node.y, node.x - 1].type != Type.Obstacle)) { // Left node.
             neighbours.Add(new AStarNode(node.x - 1, node.y));
         }
-        if(!Utils.IsInRange(node.x, 0, width - 1) || (!Utils.IsInRange(node.y, 0, height) || level[node.y, node.x + 1].type != Type.Wall)) { // Right node.
+        if(!Utils.IsInRange(node.x, 0, width - 1) || (!Utils.IsInRange(node.y, 0, height) || level[node.y, node.x + 1].type != Type.Obstacle)) { // Right node.
             neighbours.Add(new AStarNode(node.x + 1, node.y));
         }
-        if(!Utils.IsInRange(node.x, 0, width) || (!Utils.IsInRange(node.y, 1, height) || level[node.y - 1, node.x].type != Type.Wall)) { // Down node.
+        if(!Utils.IsInRange(node.x, 0, width) || (!Utils.IsInRange(node.y, 1, height) || level[node.y - 1, node.x].type != Type.Obstacle)) { // Down node.
             neighbours.Add(new AStarNode(node.x, node.y - 1));
         }
-        if(!Utils.IsInRange(node.x, 0, width) || (!Utils.IsInRange(node.y, 0, height - 1) || level[node.y + 1, node.x].type != Type.Wall)) { // Up node.
+        if(!Utils.IsInRange(node.x, 0, width) || (!Utils.IsInRange(node.y, 0, height - 1) || level[node.y + 1, node.x].type != Type.Obstacle)) { // Up node.
             neighbours.Add(new AStarNode(node.x, node.y + 1));
         }
         return neighbours;

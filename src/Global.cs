@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public static class Global  {
+public static partial class Global  {
 	public static bool showEnemyState = false; 
 	public static KeyCode enemyStateKey = KeyCode.K;
 	public static bool showFOV = false;
