@@ -64,6 +64,7 @@ public class LevelManager : MonoBehaviour {
 
 	private void LoadLevelList() {
 		levelNames = new List<string>(Directory.GetFiles("Levels", "*.png"));
+		levelNames.Sort();
 		levelNames.RemoveAll(s => !CheckLevel(s));
 		Debug.Log("Found " + levelNames.Count + " levels");
 	}
@@ -191,6 +192,7 @@ public class LevelManager : MonoBehaviour {
 		go.transform.parent = levelRoot.transform;
 		go.GetComponentInChildren<Renderer>().material.mainTextureScale = new Vector2(tex.width, tex.height);
 
+		FirstLocalBackgroundLoad(player);
 		loading = false;
 		return true;
 	}
@@ -301,6 +303,7 @@ public class LevelManager : MonoBehaviour {
 		if(loading || player == null) {
 			return;
 		}
+		LocalBackgroundLoad(player);
 	}
 
 	void OnGUI() {
