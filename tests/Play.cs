@@ -65,6 +65,22 @@ public class Play
 		return Game.Show();
 	}
 
+	/// <summary>Runs frame by frame until the screen shows the text; false if it never does.</summary>
+	public bool Until(string text, int frames) {
+		for(int i = 0; i < frames; i++) {
+			Run("wait 1");
+			if(Screen().Contains(text)) {
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>A script's private field, for counts that the screen shows only at the level's end.</summary>
+	public static T Field<T>(object o, string name) {
+		return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
+	}
+
 	public static GameObject Tagged(string tag) {
 		return GameObject.FindGameObjectWithTag(tag);
 	}
