@@ -25,7 +25,7 @@ public class FightTests
 	public void ASlashKillsAGuardInReachUnlessAWallIsBetween() {
 		SlashAtTheDiagonal("#####", "# E #", "#@  #", "#####");
 		Assert.Null(Play.Tagged("Enemy"));
-		Assert.Equal(new Vector3(2, 0, 2).ToString(), Play.Tagged("StunnedEnemy").transform.position.ToString());
+		Assert.Equal("2 2", Play.Cell(Play.Tagged("StunnedEnemy")));
 		Assert.Equal(1, Play.Field<int>(Play.Player, "nbKills"));
 		SlashAtTheDiagonal("#####", "##E #", "#@# #", "#####");
 		Assert.NotNull(Play.Tagged("Enemy"));
@@ -46,7 +46,7 @@ public class FightTests
 		p.Run("aim 7 2", "fire 2", "wait 10");
 		Assert.NotNull(Play.Tagged("StunnedEnemy"));
 		Assert.Equal(1, Play.Field<int>(Play.Player, "nbKills"));
-		Assert.Equal(new Vector3(6, 0, 2).ToString(), Play.Tagged("Enemy").transform.position.ToString());
+		Assert.Equal("6 2", Play.Cell(Play.Tagged("Enemy")));
 		Assert.Contains("text: 4\n", p.Screen());
 		p.Run("aim 1.42 0", "fire 2", "wait 3");
 		Assert.Equal(0.55f, GameObject.Find("shockWaveRoot(Clone)").transform.position.z, 3);
@@ -83,7 +83,7 @@ public class FightTests
 		Assert.Equal(Type.Free, LevelManager.Get().level[2, 0].type);
 		Assert.Equal(Type.Obstacle, LevelManager.Get().level[2, 9].type);
 		Assert.Contains(LevelManager.Get().GetDynamicsParent().GetComponentsInChildren<Transform>(),
-			t => t.gameObject.name == "suspiciousRoot(Clone)" && t.position.ToString() == new Vector3(0, 0, 2).ToString());
+			t => t.gameObject.name == "suspiciousRoot(Clone)" && Play.Cell(t.gameObject) == "0 2");
 	}
 
 	[Fact]

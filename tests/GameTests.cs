@@ -35,7 +35,7 @@ public class GameTests
 		Assert.Equal(Type.Path, levelManager.level[1, 6].type);
 		Assert.Equal(Type.Free, levelManager.level[1, 2].type);
 		Assert.Contains("#######\n" + new string(' ', 12) + "#@  T #\n" + new string(' ', 12) + "# G  E.\n", View(p));
-		Assert.Equal(new Vector3(5, 0, 1).ToString(), Play.Tagged("Enemy").transform.position.ToString());
+		Assert.Equal("5 1", Play.Cell(Play.Tagged("Enemy")));
 		Assert.Contains("Find the sword, and get away!", p.Screen());
 		p.Run("axis Vertical 1", "wait 4", "axis Vertical 0", "axis Mouse ScrollWheel 1", "wait 60");
 		Camera camera = Camera.main;

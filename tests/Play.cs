@@ -81,6 +81,11 @@ public class Play
 		return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
 	}
 
+	/// <summary>The grid cell an object stands in: its x and z, rounded.</summary>
+	public static string Cell(GameObject go) {
+		return Mathf.RoundToInt(go.transform.position.x) + " " + Mathf.RoundToInt(go.transform.position.z);
+	}
+
 	public static GameObject Tagged(string tag) {
 		return GameObject.FindGameObjectWithTag(tag);
 	}
