@@ -44,6 +44,18 @@ public class GameTests
 	}
 
 	[Fact]
+	public void TheGroundIsLaidAroundThePlayerAsItMoves() {
+		string row = "#" + new string(' ', 48) + "#";
+		Play p = Play.Level(new string('#', 50), "#@" + row.Substring(2), new string('#', 50));
+		Block[,] ground = LevelManager.Get().backgroundLevel;
+		Assert.True(ground[1, 21].go);
+		Assert.False(ground[1, 22].go);
+		p.Run("axis Horizontal 1", "wait 10");
+		Assert.True(ground[1, 22].go);
+		Assert.Equal("groundRoot(Clone)", ground[1, 22].go.name);
+	}
+
+	[Fact]
 	public void ThePlayerMovesWithTheAxes() {
 		Play p = Play.Level("#####", "#   #", "# @ #", "#   #", "#####");
 		p.Run("axis Horizontal 1", "axis Vertical -1", "wait 5");

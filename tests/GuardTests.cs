@@ -28,6 +28,8 @@ public class GuardTests
 		string[] loop = { "3 1", "4 1", "5 1", "5 2", "5 3", "4 3", "3 3", "3 2" };
 		Assert.Subset(new HashSet<string>(cells), new HashSet<string>(loop));
 		Assert.Subset(new HashSet<string>(loop.Append("4 2")), new HashSet<string>(cells));
+		// With a way on, it never turns back.
+		Assert.DoesNotContain(Enumerable.Range(0, cells.Count - 2), i => cells[i] == cells[i + 2]);
 	}
 
 	[Fact]
