@@ -106,9 +106,8 @@ namespace UnityEngine
 		public static void DestroyImmediate(Object o) {
 			GameObject go = o as GameObject;
 			if(go is object && !go.destroyed) {
-				go.transform.SetParent(null);
-				Engine.roots.Remove(go);
 				go.MarkDestroyed();
+				go.transform.SetParent(null);
 			}
 			o.destroyed = true;
 		}
@@ -156,13 +155,9 @@ namespace UnityEngine
 			}
 		}
 
-		internal GameObject root { get { return transform.parent == null ? this : transform.parent.gameObject.root; } }
-
 		internal bool activeInHierarchy {
 			get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
 		}
-
-		internal bool inScene { get { return !destroyed && !root.isAsset; } }
 
 		public void SetActive(bool value) { active = value; }
 
