@@ -4,7 +4,7 @@ using Xunit;
 public class FightTests
 {
 	// The player steps down from (1, 1) and slashes at a guard on the diagonal, at (2, 2).
-	static Play SlashAtTheDiagonal(params string[] rows) {
+	public static Play SlashAtTheDiagonal(params string[] rows) {
 		return Play.Level(rows).Run("axis Vertical -1", "wait 1", "axis Vertical 0", "aim 2 2", "fire 1", "wait 20");
 	}
 

@@ -7,7 +7,8 @@ public class GameTests
 	static string[] small = { "#####", "#@ G#", "#####" };
 
 	static string View(Play p) {
-		string[] lines = p.Screen().Substring(p.Screen().IndexOf("view")).Split('\n');
+		string screen = p.Screen();
+		string[] lines = screen.Substring(screen.IndexOf("view")).Split('\n');
 		return string.Join("\n", System.Array.ConvertAll(lines, l => l.TrimEnd()));
 	}
 

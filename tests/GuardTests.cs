@@ -110,8 +110,7 @@ public class GuardTests
 
 	[Fact]
 	public void ASuspiciousBodyInSightMakesAGuardGoAndCheckIt() {
-		Play p = Play.Level("##########", "#        #", "#        #", "#        #", "#        #", "# E      #", "#@      E#", "##########");
-		p.Run("axis Vertical -1", "wait 1", "axis Vertical 0", "aim 2 2", "fire 1", "wait 20");
+		Play p = FightTests.SlashAtTheDiagonal("##########", "#        #", "#        #", "#        #", "#        #", "# E      #", "#@      E#", "##########");
 		p.Run("axis Horizontal 1", "wait 3", "axis Horizontal 0", "fire 3", "wait 1", "axis Horizontal 1", "wait 33", "axis Horizontal 0", "wait 5");
 		Assert.Equal(0, Play.Field<int>(Play.Player, "nbWarnings"));
 		p.Run("aim 7 6", "fire 2");
