@@ -777,7 +777,7 @@ public class Player : MonoBehaviour
 			else if (levelFinished)
 			{
 				GUI.Box (new Rect (0, 0, width, height), string.Empty);
-				string scoreNames = "Swords (x 1000)\nLife (x 100)\nTime (x -10)\nKills (x -100)\nAlarms (x -50)\nWarnings (x -20)\n\nTotal Score ";
+				string scoreNames = "Swords (x 1000)\nLife (x 100)\nTime (x -10)\nKills (x -100)\nAlarms (x -50)\nWarnings (x -10)\n\nTotal Score ";
 				string scoreValues = string.Empty
 						+ nbGoals + "\n"
 							+ life + "\n"

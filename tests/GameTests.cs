@@ -104,6 +104,19 @@ public class GameTests
 	}
 
 	[Fact]
+	public void TheScoreWeighsSwordsLifeKillsAlarmsWarningsAndTime() {
+		Play.Level("###", "#@#", "###");
+		Player player = Play.Player;
+		Play.SetField(player, "nbGoals", 2);
+		Play.SetField(player, "life", 7);
+		Play.SetField(player, "nbKills", 1);
+		Play.SetField(player, "nbAlarms", 1);
+		Play.SetField(player, "nbWarnings", 3);
+		Play.SetField(player, "totalLevelTime", 45.6f);
+		Assert.Equal(2064, player.ComputeScore());
+	}
+
+	[Fact]
 	public void TheScoreScreenLeadsToTheNextLevelAgainOrTheMenu() {
 		string[] exit = { "###", "#@#", "# #" };
 		Play p = new Play(("a", exit), ("b", exit));

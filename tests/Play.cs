@@ -81,6 +81,11 @@ public class Play
 		return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
 	}
 
+	/// <summary>Sets a script's private field, for counts that a test gives directly.</summary>
+	public static void SetField(object o, string name, object value) {
+		o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(o, value);
+	}
+
 	/// <summary>The grid cell an object stands in: its x and z, rounded.</summary>
 	public static string Cell(GameObject go) {
 		return Mathf.RoundToInt(go.transform.position.x) + " " + Mathf.RoundToInt(go.transform.position.z);
