@@ -5,6 +5,7 @@ using Xunit;
 public class GameTests
 {
 	static string[] small = { "#####", "#@ G#", "#####" };
+	static string[] exit = { "###", "#@#", "# #" };
 
 	static string View(Play p) {
 		string screen = p.Screen();
@@ -118,7 +119,6 @@ public class GameTests
 
 	[Fact]
 	public void TheScoreScreenLeadsToTheNextLevelAgainOrTheMenu() {
-		string[] exit = { "###", "#@#", "# #" };
 		Play p = new Play(("a", exit), ("b", exit));
 		p.Run("click 1/2", "wait 2", "axis Vertical -1", "wait 20", "axis Vertical 0", "click Next Level", "wait 2");
 		Assert.Equal("Levels/b.png", LevelManager.Get().GetLevelName());
@@ -150,7 +150,6 @@ public class GameTests
 
 	[Fact]
 	public void ABestScoreIsKeptUntilItIsBeaten() {
-		string[] exit = { "###", "#@#", "# #" };
 		Play p = new Play(("a", exit));
 		PlayerPrefs.SetInt("Levels/a.png" + Global.statScore, 99999);
 		p.Run("click 1/1", "wait 2", "axis Vertical -1", "wait 20");

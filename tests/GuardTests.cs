@@ -58,11 +58,7 @@ public class GuardTests
 		Assert.Equal(1, Play.Field<int>(Play.Player, "nbAlarms"));
 		p.Run("wait 10");
 		Assert.True(Play.Tagged("Enemy").transform.position.z > 1);
-		int frames = 0;
-		while(Play.Player.GetLife() > 0 && frames++ < 500) {
-			p.Run("wait 1");
-		}
-		Assert.Equal(0, Play.Player.GetLife());
+		Assert.True(p.Until(() => Play.Player.GetLife() == 0, 500));
 		p.Run("wait 95");
 		Assert.DoesNotContain("Game Over", p.Screen());
 		p.Run("wait 10");
@@ -85,9 +81,7 @@ public class GuardTests
 	public void AGuardThatLosesSightSearchesWhereItLastSawThePlayer() {
 		Play p = Play.Level("#######", "#@    #", "####  #", "#     #", "#    E#", "#######");
 		p.Run("axis Horizontal 1");
-		for(int i = 0; i < 40 && Play.Field<int>(Play.Player, "nbAlarms") == 0; i++) {
-			p.Run("wait 1");
-		}
+		p.Until(() => Play.Field<int>(Play.Player, "nbAlarms") > 0, 40);
 		Assert.Equal(1, Play.Field<int>(Play.Player, "nbAlarms"));
 		p.Run("axis Horizontal -1", "wait 40", "axis Horizontal 0");
 		Assert.True(p.Until("text: What...?", 200));
@@ -115,11 +109,7 @@ public class GuardTests
 		Assert.Equal(0, Play.Field<int>(Play.Player, "nbWarnings"));
 		p.Run("aim 7 6", "fire 2");
 		string[] checks = { "text: What's that?", "text: What is it?", "text: What the..." };
-		int frames = 0;
-		while(!checks.Any(c => p.Screen().Contains(c)) && frames++ < 100) {
-			p.Run("wait 1");
-		}
-		Assert.True(frames < 100);
+		Assert.True(p.Until(() => checks.Any(c => p.Screen().Contains(c)), 100));
 		Assert.Equal(1, Play.Field<int>(Play.Player, "nbWarnings"));
 	}
 

@@ -67,23 +67,32 @@ public class Play
 
 	/// <summary>Runs frame by frame until the screen shows the text; false if it never does.</summary>
 	public bool Until(string text, int frames) {
+		return Until(() => Screen().Contains(text), frames);
+	}
+
+	/// <summary>Runs frame by frame until the condition holds; false if it never does.</summary>
+	public bool Until(Func<bool> done, int frames) {
 		for(int i = 0; i < frames; i++) {
 			Run("wait 1");
-			if(Screen().Contains(text)) {
+			if(done()) {
 				return true;
 			}
 		}
 		return false;
 	}
 
+	static System.Reflection.FieldInfo PrivateField(object o, string name) {
+		return o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+	}
+
 	/// <summary>A script's private field, for counts that the screen shows only at the level's end.</summary>
 	public static T Field<T>(object o, string name) {
-		return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
+		return (T)PrivateField(o, name).GetValue(o);
 	}
 
 	/// <summary>Sets a script's private field, for counts that a test gives directly.</summary>
 	public static void SetField(object o, string name, object value) {
-		o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(o, value);
+		PrivateField(o, name).SetValue(o, value);
 	}
 
 	/// <summary>The grid cell an object stands in: its x and z, rounded.</summary>
