@@ -152,7 +152,7 @@ public class AStar{
 					neighbor.h = neighbor.DistanceTo(end);
 					choosen = true;
 				}
-				else if(neighborTemp < neighbor.g){
+				else if(neighborTemp < openSet[openSet.IndexOf(neighbor)].g){
 					choosen = true;
 				}
 

@@ -38,6 +38,10 @@ public class AStarTests
 		for(int i = 1; i < path.Count; i++) {
 			Assert.Equal(1, path[i].DistanceTo(path[i - 1]));
 		}
+		// A cell first reached the long way round is given the shorter way found later.
+		aStar = new AStar(Grid(".x...x..", "...x.x..", "........"));
+		Assert.True(Search(aStar, 7, 0, out path));
+		Assert.Equal(12, path.Count);
 	}
 
 	[Fact]
