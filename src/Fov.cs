@@ -51,7 +51,7 @@ public class Fov : MonoBehaviour {
 		scaleFactor = parentScale;
 
 		for(int angle = angleMin; angle < angleMax; angle++){
-			Quaternion q = Quaternion.Euler(0, angle, 0);
+			Quaternion q = transform.rotation * Quaternion.Euler(0, angle, 0);
 
 			GameObject ray = (GameObject) Instantiate(Resources.Load("Prefabs/Utils/fovRayRoot"),
 				 transform.position+Vector3.up*yRenderOffset, q);

@@ -120,8 +120,7 @@ public class GuardTests
 		Assert.Contains("text: :)", p.Screen());
 		p.Run("key K", "wait 1");
 		Assert.DoesNotContain("text: :)", p.Screen());
-		Transform fov = Play.Tagged("Enemy").transform.Find("fieldOfViewRoot");
-		Transform[] rays = fov.GetComponentsInChildren<Transform>().Where(t => t.gameObject.name == "fovRayRoot(Clone)").ToArray();
+		Transform[] rays = Rays(Play.Tagged("Enemy"));
 		Assert.Equal(91, rays.Length);
 		Assert.Equal(20, rays[45].localScale.z);
 		p.Run("key V", "wait 1");
@@ -130,5 +129,14 @@ public class GuardTests
 		Assert.True(Global.showAStar);
 		p.Run("key J", "wait 1");
 		Assert.False(Global.showAStar);
+		// A guard spawned facing sideways fans its rays out around its own facing.
+		GameObject turned = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Characters/ennemyRoot"), Vector3.zero, Quaternion.Euler(0, 90, 0));
+		Assert.Equal(1, Rays(turned)[45].forward.x, 3);
+		Object.DestroyImmediate(turned);
+	}
+
+	static Transform[] Rays(GameObject guard) {
+		Transform fov = guard.transform.Find("fieldOfViewRoot");
+		return fov.GetComponentsInChildren<Transform>().Where(t => t.gameObject.name == "fovRayRoot(Clone)").ToArray();
 	}
 }
