@@ -108,7 +108,7 @@ public class Enemy : MonoBehaviour {
 
         // The stunned body is spawned at this guard's pose and pushed with the hit's velocity and
         // mass.
-        if(life <= 0) { // Death.
+        if(life <= 0 && life + d > 0) { // Death, on the hit that ends its life only.
             player.GetComponent<Player>().AddKill();
 
             Destroy(gameObject);
