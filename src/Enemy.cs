@@ -365,8 +365,7 @@ public class Enemy : MonoBehaviour {
         if(playerVisible) { // Player seen.
             SetAlertState();
         }
-
-        if(suspiciousThings.Count > 0) {
+        else if(suspiciousThings.Count > 0) {
             if(IsVisible(suspiciousThings[0])) { // Direct check if the suspicious object is visible.
                 SetDirectCheckState(suspiciousThings[0].transform);
             }
