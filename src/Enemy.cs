@@ -393,6 +393,7 @@ public class Enemy : MonoBehaviour {
             fov.transform.localRotation = Quaternion.identity;
 
             SetSearchState(lastPlayerPosition);
+            searchAttemptsMax = 2; // SetSearchState sets 5; after an alert the search is shorter.
         }
     }
     void Search() {
