@@ -75,7 +75,7 @@ public class Enemy : MonoBehaviour {
         startY = lastY;
 
         // Each guard patrols at its own random speed, so guards do not walk in step.
-        speedMove = UnityEngine.Random.Range(0.6f, 1.0f);
+        speed = speedMove = UnityEngine.Random.Range(0.6f, 1.0f);
 
         life = lifeMax;
 
