@@ -36,7 +36,7 @@ public class PickUp : MonoBehaviour {
 
 			Speaker s = p.GetComponent<Speaker>();
 			if(type == PickUpType.Life)
-				s.AddSentence("Life +3");
+				s.AddSentence("Life +"+val);
 			if(type == PickUpType.Ammo)
 				s.AddSentence(weaponType.ToString()+" +"+val);
 			Destroy(gameObject);	
