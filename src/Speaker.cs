@@ -50,6 +50,14 @@ public class Speaker : MonoBehaviour {
 	}
 	
 	void Update () {
+		// The front sentence's time runs down here, once a frame; OnGUI may run several times a frame.
+		if(sentences.Count > 0) {
+			Sentence s = sentences[0];
+			s.time -= Time.deltaTime;
+			if(s.time < 0) {
+				sentences.RemoveAt(0);
+			}
+		}
 	}
 
 	void OnGUI() {
@@ -67,11 +75,6 @@ public class Speaker : MonoBehaviour {
 			Utils.OutlinedLabel(new Rect(sPos.x * screenWidth - screenWidth / 2, -sPos.y * screenHeight, screenWidth, screenHeight), s.words);
 			GUI.skin.label.normal.textColor = c;
 			GUI.skin.label.alignment = a;
-
-			s.time -= Time.deltaTime;
-			if(s.time < 0) {
-				sentences.RemoveAt(0);
-			}
 		}
 	}
 }
