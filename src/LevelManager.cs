@@ -117,6 +117,7 @@ public class LevelManager : MonoBehaviour {
 	public Texture2D CheckLevel(String fileName) {
 		Texture2D tex = new Texture2D(4, 4);
 		if(!tex.LoadImage(File.ReadAllBytes(fileName))) {
+			Destroy(tex);
 			return null;
 		}
 		Color[] colors = tex.GetPixels();
@@ -135,6 +136,7 @@ public class LevelManager : MonoBehaviour {
 			return tex;
 		}
 		Debug.Log("Not one player on level " + fileName);
+		Destroy(tex);
 		return null;
 	}
 
@@ -191,6 +193,7 @@ public class LevelManager : MonoBehaviour {
 		go.transform.localScale = new Vector3(tex.width, 1, tex.height);
 		go.transform.parent = levelRoot.transform;
 		go.GetComponentInChildren<Renderer>().material.mainTextureScale = new Vector2(tex.width, tex.height);
+		Destroy(tex);
 
 		FirstLocalBackgroundLoad(player);
 		loading = false;
