@@ -51,7 +51,7 @@ public class Bullet : MonoBehaviour {
         // The ray starts at the pre-move position so hits along the whole step are found; the
         // extra 0.25 reaches slightly past the new position. Nothing is hit while the game is
         // paused (timeScale 0).
-        if(Time.timeScale > 0.0f && Physics.Raycast(startPosition, direction, out hit, moveDist + 0.25f, ~(int)Utils.GetShockWaveMask())) { // Close enough.
+        if(Time.timeScale > 0.0f && Physics.Raycast(startPosition, direction, out hit, moveDist + 0.25f, ~Utils.GetShockWaveMask())) { // Close enough.
             // Returning here keeps the bullet alive, so it moves on next frame instead of hitting
             // its own shooter.
             if(hit.collider.gameObject == origin) { // Do nothing, ignore the impact and try again.

@@ -200,7 +200,7 @@ public class Enemy : MonoBehaviour {
         Debug.DrawLine(transform.position + Vector3.up * 0.5f, transform.position + Vector3.up * 0.5f + lineOfSight, Color.red);
         // Visible only when the first non-shock-wave collider on the ray is the object itself, so
         // anything in between blocks the view.
-        return (Physics.Raycast(transform.position + Vector3.up * 0.5f, lineOfSight, out hit, fovDistance, ~(int)Utils.GetShockWaveMask()) && hit.collider.gameObject == o);
+        return (Physics.Raycast(transform.position + Vector3.up * 0.5f, lineOfSight, out hit, fovDistance, ~Utils.GetShockWaveMask()) && hit.collider.gameObject == o);
     }
     bool IsVisible(GameObject o) {
         return IsVisible(o, Vector3.zero);

@@ -31,7 +31,7 @@ public class Trunk : MonoBehaviour {
 			int ll = Random.Range(0, 4);
 			float f = 0.2f;
 			Color c = new Color(1f, 1f-(ll*f), 1f-(ll*f));
-			((Renderer)o.GetComponentInChildren<MeshRenderer>()).material.color = c;
+			o.GetComponentInChildren<MeshRenderer>().material.color = c;
 
 		}
 	}
