@@ -82,8 +82,7 @@ public class Bullet : MonoBehaviour {
                 // surface.
                 if(hit.collider.tag != "Enemy" && hit.collider.tag != "Player" && hit.collider.tag != "Bomb") { // Create shock wave?
                     createShockWave = true;
-                    Vector3 p = hit.point;
-                    impactPosition = new Vector3(p.x + hit.normal.x * 0.05f, 0, hit.point.z + hit.normal.z * 0.05f);
+                    impactPosition = new Vector3(hit.point.x + hit.normal.x * 0.05f, 0, hit.point.z + hit.normal.z * 0.05f);
                 }
             }
         }

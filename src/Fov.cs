@@ -47,8 +47,7 @@ public class Fov : MonoBehaviour {
 	void Awake () {
 	
 		// Dividing by the parent's x scale cancels it, so ray lengths come out in world units.
-		float parentScale = 1f/transform.parent.localScale.x;
-		scaleFactor = parentScale;
+		scaleFactor = 1f/transform.parent.localScale.x;
 
 		for(int angle = angleMin; angle < angleMax; angle++){
 			Quaternion q = transform.rotation * Quaternion.Euler(0, angle, 0);

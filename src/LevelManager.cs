@@ -223,7 +223,6 @@ public class LevelManager : MonoBehaviour {
 	}
 
 	void FirstLocalBackgroundLoad(GameObject player) {
-		int width = level.GetLength(1);
 		int minX = Mathf.Clamp(Mathf.RoundToInt(player.transform.position.x) - radiusX, 0, level.GetLength(1));
 		int maxX = Mathf.Clamp(Mathf.RoundToInt(player.transform.position.x) + radiusX + 1, 0, level.GetLength(1));
 		int minZ = Mathf.Clamp(Mathf.RoundToInt(player.transform.position.z) - radiusY, 0, level.GetLength(0));
@@ -241,7 +240,6 @@ public class LevelManager : MonoBehaviour {
 	}
 
 	void LocalBackgroundLoad(GameObject player) {
-		int width = level.GetLength(1);
 		int minX = Mathf.Clamp(Mathf.RoundToInt(player.transform.position.x) - radiusX, 0, level.GetLength(1));
 		int maxX = Mathf.Clamp(Mathf.RoundToInt(player.transform.position.x) + radiusX + 1, 0, level.GetLength(1));
 		int minZ = Mathf.Clamp(Mathf.RoundToInt(player.transform.position.z) - radiusY, 0, level.GetLength(0));

@@ -45,7 +45,6 @@ public class MenuManager : MonoBehaviour
 
 	private string GetLevelStats(string name) {
 		if(PlayerPrefs.HasKey(name + Global.statScore)) {
-			float time = PlayerPrefs.GetFloat(name + Global.statTime);
 			int score = PlayerPrefs.GetInt(name + Global.statScore);
 			return "Best score : " + score;
 		} else {

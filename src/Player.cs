@@ -634,8 +634,7 @@ public class Player : MonoBehaviour
 		}
 
 		// outside LevelManager ?
-		Vector3 pos = transform.position;
-		if (!Utils.IsInRange((int) pos.x, 0, levelManager.GetWidth()) || 
+		if (!Utils.IsInRange((int) transform.position.x, 0, levelManager.GetWidth()) || 
 		    !Utils.IsInRange((int) transform.position.z, 0, levelManager.GetHeight())) {
 			TestEndGame();
 		}
