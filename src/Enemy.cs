@@ -183,12 +183,12 @@ public class Enemy : MonoBehaviour {
         Vector3 toTarget = pos - transform.position;
         Vector3 toTargetNormalized = toTarget.normalized;
 
-		float lpDot = Vector3.Dot(toTargetNormalized, fov.transform.right); // Left-right.
+		float lrDot = Vector3.Dot(toTargetNormalized, fov.transform.right); // Left-right.
         float fbDot = Vector3.Dot(toTargetNormalized, fov.transform.forward); // Front-back.
         
 		// sqrt(2)/2 is cos 45°, so the view cone is 90° wide in total, in front of the fov node,
 		// and shorter than fovDistance.
-		if(fbDot > 0 && Mathf.Abs(lpDot) < Mathf.Sqrt(2) / 2 && toTarget.magnitude < fovDistance) { // Target in field of view?
+		if(fbDot > 0 && Mathf.Abs(lrDot) < Mathf.Sqrt(2) / 2 && toTarget.magnitude < fovDistance) { // Target in field of view?
             return true;
 		}
         return false;
@@ -307,11 +307,11 @@ public class Enemy : MonoBehaviour {
         }
 
 		if(aStarComputing) {
-			bool validStart;
+			bool found;
 			// FindPath is called every frame until it returns true, so one search can run over
 			// several frames. A failed search gives a one-node path at the current cell, so the
 			// state's path walker ends at once.
-			if(aStar.FindPath(Mathf.RoundToInt(transform.position.x), Mathf.RoundToInt(transform.position.z), aStarGoalX, aStarGoalY, out nodeList, out validStart)) {
+			if(aStar.FindPath(Mathf.RoundToInt(transform.position.x), Mathf.RoundToInt(transform.position.z), aStarGoalX, aStarGoalY, out nodeList, out found)) {
 				DateTime aStarEnd = DateTime.Now;
                 if(nodeList != null) {
 				    Debug.Log(Time.time + " AStar found in " + (aStarEnd - aStarStart));
@@ -400,11 +400,11 @@ public class Enemy : MonoBehaviour {
         if(nodeList == null) {
             // The search radius grows with time in the state: the 0.5–1 factor reaches 1 after 5
             // s, giving up to 5 units. The first attempt goes straight to the target.
-            float random = (Time.time - stateStartTime) / 10.0f;
-            random = Mathf.Clamp(random, 0.0f, 0.5f) + 0.5f;
+            float radiusFactor = (Time.time - stateStartTime) / 10.0f;
+            radiusFactor = Mathf.Clamp(radiusFactor, 0.0f, 0.5f) + 0.5f;
 
             int x, y;
-		    GetValidRandomPointAround(targetPosition.x, targetPosition.z, (searchAttempts == 0) ? 0.0f : Mathf.Lerp(0.0f, 5.0f, random), out x, out y);
+		    GetValidRandomPointAround(targetPosition.x, targetPosition.z, (searchAttempts == 0) ? 0.0f : Mathf.Lerp(0.0f, 5.0f, radiusFactor), out x, out y);
 
 			StartAStar(x, y);
         }

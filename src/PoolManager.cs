@@ -30,11 +30,11 @@ public class PoolManager : MonoBehaviour {
 	}
 
 	public static GameObject Instantiate(String name, Vector3 pos, Quaternion rot) {
-		String nName = Path.GetFileName(name);
+		String prefabName = Path.GetFileName(name);
 		GameObject go;
-		if(dico.ContainsKey(nName) && dico[nName].Count > 0) {
-			go = dico[nName][0];
-			dico[nName].RemoveAt(0);
+		if(dico.ContainsKey(prefabName) && dico[prefabName].Count > 0) {
+			go = dico[prefabName][0];
+			dico[prefabName].RemoveAt(0);
 		} else {
 			go = (GameObject)(Instantiate(Resources.Load(name)));
 		}

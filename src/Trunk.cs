@@ -28,9 +28,9 @@ public class Trunk : MonoBehaviour {
 
 			// Tint level 0–3 lowers green and blue by 0.2 per step, from white to red (1, 0.4,
 			// 0.4).
-			int ll = Random.Range(0, 4);
+			int tintLevel = Random.Range(0, 4);
 			float f = 0.2f;
-			Color c = new Color(1f, 1f-(ll*f), 1f-(ll*f));
+			Color c = new Color(1f, 1f-(tintLevel*f), 1f-(tintLevel*f));
 			o.GetComponentInChildren<MeshRenderer>().material.color = c;
 
 		}
