@@ -142,7 +142,7 @@ public class AStar{
 				
 				if(closedSet.Contains(neighbor))
 					continue;
-				int neighborTemp = current.g + current.DistanceTo(neighbor);
+				int tentativeG = current.g + current.DistanceTo(neighbor);
 				
                 //Asumo que la primera vez h || f son 0
 				bool choosen = false;
@@ -152,14 +152,14 @@ public class AStar{
 					neighbor.h = neighbor.DistanceTo(end);
 					choosen = true;
 				}
-				else if(neighborTemp < openSet[openSet.IndexOf(neighbor)].g){
+				else if(tentativeG < openSet[openSet.IndexOf(neighbor)].g){
 					choosen = true;
 				}
 
 				if(choosen){
 					// neighbor has not h specified
 					AStarNode n = openSet.Find(delegate(AStarNode item) {return item.Equals(neighbor); });
-					n.g = neighborTemp;
+					n.g = tentativeG;
 					n.Update();
 					openSet.Sort();
 					cameFrom[neighbor] = current;
